@@ -1,0 +1,19 @@
+// Stand-in for the ERP shell: signs a user in and opens the module's form.
+using System;
+using System.Windows.Forms;
+using Torvoza.Common;
+using Torvoza.Kingshop.ExpressCompanySetting;
+
+namespace Torvoza.Host
+{
+    internal static class Program
+    {
+        [STAThread]
+        private static void Main()
+        {
+            GlobalObject.UserID = Environment.UserName;
+            Application.EnableVisualStyles();
+            Application.Run(new frmExpressCompanySetting());
+        }
+    }
+}
