@@ -581,15 +581,15 @@ namespace Torvoza.Kingshop.ExpressCompanySetting
             string filter = string.Format("LogisticsID='{0}' and Province='{1}' and City='{2}' and Region='{3}'", logisticsID, province, city, region);
             drs = dt.Select(filter);
 
-            if (drs.Length != 0)
-                dr_exit = drs[0];
+            // Every match is looked at: one that is not the focused row itself is a duplicate.
+            foreach (DataRow dr in drs)
+                if (gridView1.GetRowHandle(dt.Rows.IndexOf(dr)) != gridView1.FocusedRowHandle)
+                    dr_exit = dr;
 
             if (dr_exit != null)
             {
                 int hadlde = dt.Rows.IndexOf(dr_exit);
 
-                // Only the first match is checked. If that match is the focused row itself, it is
-                // not treated as a duplicate.
                 if (gridView1.GetRowHandle(hadlde) == gridView1.FocusedRowHandle)
                     return false;
                 return true;
@@ -663,8 +663,8 @@ namespace Torvoza.Kingshop.ExpressCompanySetting
                         return null;
                     }
                     // The first row is taken to be the header. For example, FirstRowNum 0 and
-                    // LastRowNum 10 give 9, one less than the 10 data rows read.
-                    frmWaiting.ProgressBarLength = sheet.LastRowNum - sheet.FirstRowNum - 1;
+                    // LastRowNum 10 give 10, one step for each of the 10 data rows read.
+                    frmWaiting.ProgressBarLength = sheet.LastRowNum - sheet.FirstRowNum;
                     for (int i = sheet.FirstRowNum + 1; i <= sheet.LastRowNum; i++)
                     {
                         frmWaiting.SetProgressValue();

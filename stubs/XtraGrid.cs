@@ -45,7 +45,8 @@ namespace DevExpress.XtraGrid
 
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
-            if (Focused && (keyData == Keys.Enter || keyData == Keys.Down))
+            // Only keys sent to the grid itself, not to its in-place editor.
+            if (msg.HWnd == Handle && (keyData == Keys.Enter || keyData == Keys.Down))
             {
                 KeyEventArgs e = new KeyEventArgs(keyData);
                 mainView.OnKeyDown(e);
