@@ -134,6 +134,7 @@ namespace Torvoza.Controls
         public GridViewerForm(DataTable table)
         {
             this.table = table;
+            Text = "查看";
             Size = new Size(600, 300);
             StartPosition = FormStartPosition.CenterParent;
         }
@@ -169,6 +170,7 @@ namespace Torvoza.Controls
             Controls.Add(grid);
             Controls.Add(top);
             AcceptButton = ok;
+            ActiveControl = filterBox;
             Size = new Size(400, 300);
             StartPosition = FormStartPosition.CenterParent;
             ok.Click += (s, e) => ReturnRow();

@@ -13,6 +13,8 @@ namespace Torvoza.Host
         {
             GlobalObject.UserID = Environment.UserName;
             Application.EnableVisualStyles();
+            // Like the shell, shows a module's unhandled error instead of closing.
+            Application.ThreadException += (s, e) => MessageBox.Show(e.Exception.Message, "错误");
             Application.Run(new frmExpressCompanySetting());
         }
     }
