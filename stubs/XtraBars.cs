@@ -21,8 +21,6 @@ namespace DevExpress.XtraBars
 
     public class ItemClickEventArgs : EventArgs
     {
-        public ItemClickEventArgs(BarItem item) { Item = item; }
-        public BarItem Item { get; private set; }
     }
 
     public class BarItem
@@ -53,7 +51,7 @@ namespace DevExpress.XtraBars
             link.Text = caption;
             link.Enabled = enabled;
             link.Tag = this;
-            EventHandler click = (s, e) => { if (ItemClick != null) ItemClick(this, new ItemClickEventArgs(this)); };
+            EventHandler click = (s, e) => { if (ItemClick != null) ItemClick(this, new ItemClickEventArgs()); };
             if (link is ToolStripSplitButton)
                 ((ToolStripSplitButton)link).ButtonClick += click;
             else
@@ -122,11 +120,8 @@ namespace DevExpress.XtraBars
 
         public PopupMenu(BarManager manager)
         {
-            Manager = manager;
             ItemLinks = new BarItemLinkCollection(Menu.Items);
         }
-
-        public BarManager Manager { get; private set; }
 
         public BarItemLinkCollection ItemLinks { get; private set; }
 

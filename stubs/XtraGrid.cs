@@ -113,16 +113,6 @@ namespace DevExpress.XtraGrid.Views.Base
 
     public class CellValueChangedEventArgs : EventArgs
     {
-        public CellValueChangedEventArgs(int rowHandle, GridColumn column, object value)
-        {
-            RowHandle = rowHandle;
-            Column = column;
-            Value = value;
-        }
-
-        public int RowHandle { get; private set; }
-        public GridColumn Column { get; private set; }
-        public object Value { get; private set; }
     }
 }
 
@@ -289,7 +279,7 @@ namespace DevExpress.XtraGrid.Views.Grid
                 return;
             row[fieldName] = value ?? DBNull.Value;
             if (CellValueChanged != null)
-                CellValueChanged(this, new CellValueChangedEventArgs(rowHandle, Columns[fieldName], value));
+                CellValueChanged(this, new CellValueChangedEventArgs());
         }
 
         public void SetFocusedRowCellValue(string fieldName, object value)
