@@ -141,17 +141,16 @@ namespace Torvoza.Kingshop.Agent
             DataTable stored = settings.Clone();
             foreach (DataRow row in ds.Tables[0].Rows)
             {
-                DataRow target = null;
                 if (row.RowState == DataRowState.Added)
-                    target = DataStore.Insert(settings, row);
+                    stored.ImportRow(DataStore.Insert(settings, row));
                 else if (row.RowState == DataRowState.Modified)
-                    target = DataStore.FindByID(settings, row["AutoID"]);
+                {
+                    DataRow target = DataStore.FindByID(settings, row["AutoID"]);
+                    DataStore.Copy(row, target);
+                    stored.ImportRow(target);
+                }
                 else if (row.RowState == DataRowState.Deleted)
                     DataStore.FindByID(settings, row["AutoID", DataRowVersion.Original]).Delete();
-                if (target == null)
-                    continue;
-                DataStore.Copy(row, target);
-                stored.ImportRow(target);
             }
             DataStore.Save(data);
             return new AgentResult { Result = DataStore.ToDataSet(stored) };

@@ -97,8 +97,7 @@ namespace Torvoza.Kingshop.ExpressCompanySetting.Tests
 
         private ToolStripItem Item(string caption)
         {
-            ToolStripItem item = Find<Bar>(form).Items.Cast<ToolStripItem>().First(i => i.Text.StartsWith(caption));
-            return item;
+            return Find<Bar>(form).Items.Cast<ToolStripItem>().First(i => i.Text.StartsWith(caption));
         }
 
         private void Click(string caption)
