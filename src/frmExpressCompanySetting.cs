@@ -716,9 +716,10 @@ namespace Torvoza.Kingshop.ExpressCompanySetting
                             continue;
                         }
 
-                        // Only duplicates already in the database are rejected. Two identical rows
-                        // within the same file both pass this check.
-                        if (IsExistOfDataBase("", logisticsID, province, city, region))
+                        // A combination already in the database, or in an earlier row of the same
+                        // file, is rejected.
+                        if (IsExistOfDataBase("", logisticsID, province, city, region)
+                            || dtImport.Select(string.Format("LogisticsID='{0}' and Province='{1}' and City='{2}' and Region='{3}'", logisticsID, province, city, region)).Length > 0)
                         {
                             dtErrorInfo.Rows.Add(logisticsID, province, city,region, "该组合已存在");
                             continue;
@@ -728,8 +729,8 @@ namespace Torvoza.Kingshop.ExpressCompanySetting
                     }
                     file.Close();
 
-                    // The workbook is written back to the chosen file after it has been read.
-                    using (FileStream file1 = File.Open(fileName, FileMode.OpenOrCreate, FileAccess.ReadWrite))
+                    // The workbook is written back over the chosen file after it has been read.
+                    using (FileStream file1 = File.Open(fileName, FileMode.Create, FileAccess.ReadWrite))
                     {
                         wk.Write(file1);
                         file1.Close();
@@ -755,7 +756,7 @@ namespace Torvoza.Kingshop.ExpressCompanySetting
         /// <param name="e"></param>
         private void gridView1_KeyDown(object sender, KeyEventArgs e)
         {
-            if (e.KeyCode != Keys.Return) return;
+            if (e.KeyCode != Keys.Return || gridView1.GetFocusedDataRow() == null) return;
             if (gridView1.FocusedColumn.FieldName == "LogisticsID")
             {
                 // dtCompany is normally loaded on form Load. The captions used by the selection

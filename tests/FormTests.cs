@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using DevExpress.XtraBars;
 using DevExpress.XtraGrid.Views.Grid;
+using ICSharpCode.SharpZipLib.Zip;
 using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
 using Torvoza.Common;
@@ -151,7 +152,8 @@ namespace Torvoza.Kingshop.ExpressCompanySetting.Tests
         private void PressKey(int row, Keys key)
         {
             DataGridView grid = view.GridControl;
-            grid.CurrentCell = grid.Rows[row].Cells[view.Columns["LogisticsID"].Index];
+            if (row >= 0)
+                grid.CurrentCell = grid.Rows[row].Cells[view.Columns["LogisticsID"].Index];
             object[] args = { Message.Create(grid.Handle, 0x100, (IntPtr)key, IntPtr.Zero), key };
             typeof(Control).GetMethod("ProcessCmdKey", Hidden).Invoke(grid, args);
         }
@@ -187,6 +189,8 @@ namespace Torvoza.Kingshop.ExpressCompanySetting.Tests
             Assert.False(view.Columns["AutoID"].Visible);
             Assert.Equal(3, ((DataTable)typeof(frmExpressCompanySetting).GetField("dtPrivince", Hidden).GetValue(form)).Rows.Count);
             Assert.Equal(3, ((DataTable)typeof(frmExpressCompanySetting).GetField("dtCompany", Hidden).GetValue(form)).Rows.Count);
+            // Enter in the empty grid has no row to pick a company for.
+            PressKey(-1, Keys.Enter);
             Click("退出");
             Assert.True(form.IsDisposed || !form.Visible);
         }
@@ -299,6 +303,7 @@ namespace Torvoza.Kingshop.ExpressCompanySetting.Tests
             Assert.False(File.Exists(Path.Combine(folder, "t.txt")));
         }
 
+        // Writes the workbook with stored (uncompressed) entries, as some programs do.
         private string Workbook(params string[][] rows)
         {
             string path = Path.Combine(folder, "import.xlsx");
@@ -311,26 +316,39 @@ namespace Torvoza.Kingshop.ExpressCompanySetting.Tests
                 for (int j = 0; j < 4; j++)
                     row.CreateCell(j).SetCellValue(all[i][j]);
             }
-            using (FileStream file = File.Create(path))
-                workbook.Write(file);
+            MemoryStream written = new MemoryStream();
+            workbook.Write(written);
+            using (ZipInputStream input = new ZipInputStream(new MemoryStream(written.ToArray())))
+            using (ZipOutputStream output = new ZipOutputStream(File.Create(path)))
+            {
+                output.SetLevel(0);
+                for (ZipEntry entry = input.GetNextEntry(); entry != null; entry = input.GetNextEntry())
+                {
+                    output.PutNextEntry(new ZipEntry(entry.Name));
+                    input.CopyTo(output);
+                }
+            }
             return path;
         }
 
         [Fact]
         public void ImportStoresValidRows()
         {
-            ChooseFile(Workbook(new[] { "ZTO", "四川省", "成都市", "武侯区" }, new[] { "SF", "浙江省", "全部", "全部" }));
+            string path = Workbook(new[] { "ZTO", "四川省", "成都市", "武侯区" }, new[] { "SF", "浙江省", "全部", "全部" });
+            ChooseFile(path);
             Query("LogisticsID", "ZTO");
             ClickMenu("导入");
             Assert.Equal(new[] { "导入成功！" }, messages);
             Assert.Equal(new[] { "ZTO/中通快递/浙江省/杭州市/西湖区", "ZTO/中通快递/四川省/成都市/武侯区" }, Rows());
             Assert.Equal(5, Stored().Rows.Count);
+            // The chosen file is still a whole workbook afterwards.
+            Assert.Equal(2, new XSSFWorkbook(path).GetSheet("Sheet1").LastRowNum);
         }
 
         [Fact]
         public void ImportWithFailedRowsListsThemAndStoresNothing()
         {
-            ChooseFile(Workbook(new[] { "EMS", "四川省", "成都市", "武侯区" }, new[] { "SF", "四川省", "杭州市", "西湖区" }, new[] { "SF", "广东省", "广州市", "天河区" }, new[] { "ZTO", "四川省", "成都市", "武侯区" }));
+            ChooseFile(Workbook(new[] { "EMS", "四川省", "成都市", "武侯区" }, new[] { "SF", "四川省", "杭州市", "西湖区" }, new[] { "SF", "广东省", "广州市", "天河区" }, new[] { "ZTO", "四川省", "成都市", "武侯区" }, new[] { "ZTO", "四川省", "成都市", "武侯区" }));
             string[] failed = null;
             answers.Enqueue(dialog => ((Button)dialog.AcceptButton).PerformClick());
             answers.Enqueue(dialog =>
@@ -339,7 +357,7 @@ namespace Torvoza.Kingshop.ExpressCompanySetting.Tests
                 dialog.Close();
             });
             ClickMenu("导入");
-            Assert.Equal(new[] { "EMS/四川省/成都市/武侯区/公司编号不存在", "SF/四川省/杭州市/西湖区/四川省不存在杭州市", "SF/广东省/广州市/天河区/该组合已存在" }, failed);
+            Assert.Equal(new[] { "EMS/四川省/成都市/武侯区/公司编号不存在", "SF/四川省/杭州市/西湖区/四川省不存在杭州市", "SF/广东省/广州市/天河区/该组合已存在", "ZTO/四川省/成都市/武侯区/该组合已存在" }, failed);
             Assert.Equal(3, Stored().Rows.Count);
         }
     }
