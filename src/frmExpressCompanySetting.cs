@@ -36,7 +36,7 @@ namespace Torvoza.Kingshop.ExpressCompanySetting
         private RepositoryItemComboBox cboCity = new RepositoryItemComboBox();
         private RepositoryItemComboBox cboRegion = new RepositoryItemComboBox();
 
-        private DataTable dtPrivince;
+        private DataTable dtProvince;
         private DataTable dtCompany = null;
         private DataSet dsMain;
         #endregion
@@ -63,7 +63,7 @@ namespace Torvoza.Kingshop.ExpressCompanySetting
 
             //设置工具栏按钮事件
             _BarManager.GetBarItem(ToolbarItems.Modify).Caption = LanguageManager.GetLanguage("", "Eidt", "修改(&E)");
-            _BarManager.GetBarItem(ToolbarItems.Modify).ItemClick += ToolbarNew_Click;
+            _BarManager.GetBarItem(ToolbarItems.Modify).ItemClick += ToolbarModify_Click;
             _BarManager.GetBarItem(ToolbarItems.Save).ItemClick += ToolbarSave_Click;
             _BarManager.GetBarItem(ToolbarItems.Delete).ItemClick += ToolbarDelete_Click;
             _BarManager.GetBarItem(ToolbarItems.Cancel).ItemClick += ToolbarCancel_Click;
@@ -101,9 +101,9 @@ namespace Torvoza.Kingshop.ExpressCompanySetting
             devGridControl1.DataSource = dsMain.Tables[0];
 
 
-            dtPrivince = KS2_Area.SelectByType(3).Tables[0];
+            dtProvince = KS2_Area.SelectByType(3).Tables[0];
             cboProvince.Items.Clear();
-            foreach (DataRow dr in dtPrivince.Rows)
+            foreach (DataRow dr in dtProvince.Rows)
             {
                 cboProvince.Items.Add(dr["Name"].ToString());
             }
@@ -158,7 +158,7 @@ namespace Torvoza.Kingshop.ExpressCompanySetting
         }
 
         #region 工具栏事件方法
-        private void ToolbarNew_Click(object sender, ItemClickEventArgs e)
+        private void ToolbarModify_Click(object sender, ItemClickEventArgs e)
         {
             CurrentEditStatus = EditStatus.Edit;
             SetControlStatus(CurrentEditStatus);
@@ -245,12 +245,12 @@ namespace Torvoza.Kingshop.ExpressCompanySetting
                 return;
             }
             DataSet ds = dsMain.Clone();
-            int[] intArray = gridView1.GetSelectedRows();
+            int[] selectedRows = gridView1.GetSelectedRows();
             // Walks the selected handles from last to first, so deleting one row does not shift
             // the handles of the selected rows still to be processed.
-            for (int i = intArray.Length - 1; i >= 0; i--)
+            for (int i = selectedRows.Length - 1; i >= 0; i--)
             {
-                int rowIndex = intArray[i];
+                int rowIndex = selectedRows[i];
                 DataRow dr = gridView1.GetDataRow(rowIndex);
                 // The values are copied into the cloned table before DeleteRow, because the row
                 // cannot be read once it has been removed from the grid.
@@ -576,7 +576,7 @@ namespace Torvoza.Kingshop.ExpressCompanySetting
             // Row indexes in the copy match the source table's row order.
             DataTable dt = ((DataTable)devGridControl1.DataSource).Copy();
             dt.AcceptChanges();
-            DataRow dr_exit = null;
+            DataRow dr_exist = null;
             DataRow[] drs = null;
             string filter = string.Format("LogisticsID='{0}' and Province='{1}' and City='{2}' and Region='{3}'", logisticsID, province, city, region);
             drs = dt.Select(filter);
@@ -584,13 +584,13 @@ namespace Torvoza.Kingshop.ExpressCompanySetting
             // Every match is looked at: one that is not the focused row itself is a duplicate.
             foreach (DataRow dr in drs)
                 if (gridView1.GetRowHandle(dt.Rows.IndexOf(dr)) != gridView1.FocusedRowHandle)
-                    dr_exit = dr;
+                    dr_exist = dr;
 
-            if (dr_exit != null)
+            if (dr_exist != null)
             {
-                int hadlde = dt.Rows.IndexOf(dr_exit);
+                int rowIndex = dt.Rows.IndexOf(dr_exist);
 
-                if (gridView1.GetRowHandle(hadlde) == gridView1.FocusedRowHandle)
+                if (gridView1.GetRowHandle(rowIndex) == gridView1.FocusedRowHandle)
                     return false;
                 return true;
             }
@@ -691,7 +691,7 @@ namespace Torvoza.Kingshop.ExpressCompanySetting
                             continue;
                         }
 
-                        drSelected = dtPrivince.Select(string.Format("Name='{0}'", province));
+                        drSelected = dtProvince.Select(string.Format("Name='{0}'", province));
                         if (drSelected == null || drSelected.Length == 0)
                         {
                             dtErrorInfo.Rows.Add(logisticsID, province, city, region, "省份不存在");
@@ -777,8 +777,8 @@ namespace Torvoza.Kingshop.ExpressCompanySetting
 
                 if (select.ShowDialog() == DialogResult.OK)
                 {
-                    DataRow dr_user = select.DataRowReturn;
-                    string numberCode = ConvertService.ConvertToString(dr_user["LogisticsID"]);
+                    DataRow dr_company = select.DataRowReturn;
+                    string numberCode = ConvertService.ConvertToString(dr_company["LogisticsID"]);
 
                     // The company is written to the row only when the combination is not a
                     // duplicate, so a rejected choice leaves the cell as it was.
@@ -786,7 +786,7 @@ namespace Torvoza.Kingshop.ExpressCompanySetting
                     {
                         //单据数据源行
                         gridView1.SetRowCellValue(gridView1.FocusedRowHandle, "LogisticsID", numberCode);
-                        gridView1.SetRowCellValue(gridView1.FocusedRowHandle, "LogisticsName", ConvertService.ConvertToString(dr_user["LogisticsName"]));
+                        gridView1.SetRowCellValue(gridView1.FocusedRowHandle, "LogisticsName", ConvertService.ConvertToString(dr_company["LogisticsName"]));
                     }
                 }
             }

@@ -187,7 +187,7 @@ namespace Torvoza.Kingshop.ExpressCompanySetting.Tests
             Assert.Equal(0, view.RowCount);
             Assert.Equal(new[] { "公司编号", "公司名称", "省份", "城市", "区或县" }, view.Columns.Where(c => c.Visible).Select(c => c.Caption));
             Assert.False(view.Columns["AutoID"].Visible);
-            Assert.Equal(3, ((DataTable)typeof(frmExpressCompanySetting).GetField("dtPrivince", Hidden).GetValue(form)).Rows.Count);
+            Assert.Equal(3, ((DataTable)typeof(frmExpressCompanySetting).GetField("dtProvince", Hidden).GetValue(form)).Rows.Count);
             Assert.Equal(3, ((DataTable)typeof(frmExpressCompanySetting).GetField("dtCompany", Hidden).GetValue(form)).Rows.Count);
             // Enter in the empty grid has no row to pick a company for.
             PressKey(-1, Keys.Enter);
