@@ -90,8 +90,7 @@ namespace Torvoza.Kingshop.ExpressCompanySetting
             SetControlStatus(CurrentEditStatus);
             //数据初始化
 
-            DataSet _dataset = new DataSet();
-            _dataset = BusinessCommon.GetFilterDataSet();
+            DataSet _dataset = BusinessCommon.GetFilterDataSet();
             // The filter on LogisticsID is only there so Find returns a table with the module's
             // columns. Clear then drops any rows, so the grid opens empty until the user runs a
             // query.
@@ -227,7 +226,7 @@ namespace Torvoza.Kingshop.ExpressCompanySetting
                     }
                 }
             }
-            BusinessCommon.RecordOperateLogData((short)0, FileName, ModuleName, "保存", "", "");
+            BusinessCommon.RecordOperateLogData(0, FileName, ModuleName, "保存", "", "");
             XtraMessageBox.Show(LanguageManager.GetLanguage("", "SaveSucceed", "保存成功！"), "", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             // Called only after the new AutoIDs are copied back, so every row becomes Unchanged
             // and a later save does not send them again as new.
@@ -264,7 +263,7 @@ namespace Torvoza.Kingshop.ExpressCompanySetting
             // rows.
             dsMain.AcceptChanges();
             KS2_ExpressCompanySetting.Delete(ds);
-            BusinessCommon.RecordOperateLogData((short)0, FileName, ModuleName, "删除", "", "");
+            BusinessCommon.RecordOperateLogData(0, FileName, ModuleName, "删除", "", "");
             XtraMessageBox.Show(LanguageManager.GetLanguage("", "SaveSucceed", "删除成功！"), "", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
         }
 
@@ -304,7 +303,7 @@ namespace Torvoza.Kingshop.ExpressCompanySetting
             if (GenericCommon.IsHasRow(dtImport))
             {
                 KS2_ExpressCompanySetting.Import(GenericCommon.GetDataTableDataSet(dtImport));
-                BusinessCommon.RecordOperateLogData((short)0, FileName, ModuleName, "导入", "", "");
+                BusinessCommon.RecordOperateLogData(0, FileName, ModuleName, "导入", "", "");
                 BusinessCommon.ShowMessage("导入成功！", "");
                 // The grid is reloaded with the current filter, so the imported rows appear.
                 btnFind_Click(null,null);
@@ -361,7 +360,7 @@ namespace Torvoza.Kingshop.ExpressCompanySetting
                 wk.Write(fs);
                 fs.Close();
             }
-            BusinessCommon.RecordOperateLogData((short)0, FileName, ModuleName, "导出", "", "");
+            BusinessCommon.RecordOperateLogData(0, FileName, ModuleName, "导出", "", "");
             if (File.Exists(fileName))
             {
                 System.Diagnostics.Process.Start(fileName);
@@ -577,9 +576,8 @@ namespace Torvoza.Kingshop.ExpressCompanySetting
             DataTable dt = ((DataTable)devGridControl1.DataSource).Copy();
             dt.AcceptChanges();
             DataRow dr_exist = null;
-            DataRow[] drs = null;
             string filter = string.Format("LogisticsID='{0}' and Province='{1}' and City='{2}' and Region='{3}'", logisticsID, province, city, region);
-            drs = dt.Select(filter);
+            DataRow[] drs = dt.Select(filter);
 
             // Every match is looked at: one that is not the focused row itself is a duplicate.
             foreach (DataRow dr in drs)
@@ -630,7 +628,7 @@ namespace Torvoza.Kingshop.ExpressCompanySetting
             openFileDialog.Filter = "Excel Files(*.xls)|*.xls|Excel Files(*.xlsx)|*.xlsx";
             if (openFileDialog.ShowDialog() != DialogResult.OK)
             {
-                return null; ;
+                return null;
             }
             //选择工作表
             SelectExcelSheetForm frmSelectSheet = new SelectExcelSheetForm();
